@@ -22,8 +22,8 @@ namespace KGnUsuarBD
     {
         private ServiceReference.IKGnUsuarWCF com;
         /// <summary>
-        /// User-facing text appended to timeout and communication errors by calls that do not
-        /// reconnect.
+        /// User-facing text appended to timeout and communication errors by calls that are not
+        /// retried.
         /// </summary>
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         /// <summary>
@@ -70,10 +70,10 @@ namespace KGnUsuarBD
                 object value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return value ?? DBNull.Value;
             }
-            catch (TimeoutException) {
+            catch (TimeoutException err) {
+                // The server may already have applied the delta, so it is not sent again.
                 InicializaServer();
-                object value = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return value ?? DBNull.Value;
+                throw new COMException(err.GetType().FullName + Message);
             }
             catch (Exception err) { throw new COMException(err.GetType().FullName + err.Message); }
         }
@@ -311,9 +311,7 @@ namespace KGnUsuarBD
 			} 
 			catch (FaultException ex) { throw new COMException(ex.Message);}
 			catch (CommunicationException) { 
-                     // EjecutarSQL retries once after reconnecting on both communication errors
-                     // and timeouts. Because of that, a statement whose timed-out first attempt
-                     // already ran on the server may run twice.
+                     // EjecutarSQL retries once after reconnecting on communication errors.
                      InicializaServer();
 
                     Object[] ompDataIN = (Object[])pDataIN;
@@ -322,14 +320,10 @@ namespace KGnUsuarBD
                     pDataOUT = OutDataOUT;
                     return ret;
             }
-			catch (TimeoutException ) {
+			catch (TimeoutException ex) {
+                // The server may still run the timed-out statement, so it is not sent again.
                 InicializaServer();
-
-                Object[] ompDataIN = (Object[])pDataIN;
-                Object[] OutDataOUT = null;
-                Int32 ret = (com.EjecutarSQL(ompDataIN, out OutDataOUT, out pStError));
-                pDataOUT = OutDataOUT;
-                return ret;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
              }
 			catch (Exception err) { throw new COMException(err.GetType().FullName + "  " + err.Message); }
 		}
@@ -354,8 +348,8 @@ namespace KGnUsuarBD
 		public void Set_Appserver(String valueA, String valueB) {
 			 g_valueA = valueA;
             g_valueB = valueB;
-            // Each call replaces com without closing the previous channel. Dispose only closes the
-            // current one.
+            // The previous channel, often faulted, is aborted before it is replaced.
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKGnUsuarWCF>(valueA, valueB).Channel;		}
 
         void OnChannelFaulted(Object sender, EventArgs e)

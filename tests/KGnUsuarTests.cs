@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 using Xunit;
 
@@ -184,14 +186,57 @@ namespace KGnUsuarBD.Tests
         {
             LogIn();
             RestartServer("secreto");
-            object dataOut;
-            string error;
-            Assert.Equal(0, usuar.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
-            Assert.Equal(new object[] { null, "SELECT 1" }, (object[])dataOut);
-            RestartServer("secreto");
+            int recsOut;
+            object parameters = "", ownerData = null;
+            Assert.Equal("dspA:", usuar.AS_GetRecords("dspA", -1, out recsOut, 0, "", ref parameters, ref ownerData));
+        }
+
+        /// <summary>The stand-in, but its updates and statements outlast a one-second client timeout.</summary>
+        public class SlowServer : AppServerService, ServiceReference.IKGnUsuarWCF
+        {
+            public static int runs;
+
+            public new object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+            {
+                Interlocked.Increment(ref runs);
+                Thread.Sleep(2000);
+                return base.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+            }
+
+            public new int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+            {
+                Interlocked.Increment(ref runs);
+                Thread.Sleep(2000);
+                return base.EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+            }
+        }
+
+        void TimeOutAfterOneSecond()
+        {
+            var channel = (IContextChannel)typeof(KGnUsuar).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(usuar);
+            channel.OperationTimeout = TimeSpan.FromSeconds(1);
+        }
+
+        [Fact]
+        public void TimedOutUpdatesAndStatementsAreNotSentAgain()
+        {
+            server.Abort();
+            server = new ServiceHost(typeof(SlowServer));
+            server.AddServiceEndpoint(typeof(ServiceReference.IKGnUsuarWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KGnUsuarWCF");
+            server.Open();
+            usuar.Set_Appserver("localhost", port.ToString());
+            LogIn();
             int errorCount;
-            object ownerData = null;
-            Assert.Equal("delta", usuar.AS_ApplyUpdates("dspA", "delta", 0, out errorCount, ref ownerData));
+            object ownerData = null, dataOut;
+            string error;
+            TimeOutAfterOneSecond();
+            var ex = Assert.Throws<COMException>(() => usuar.AS_ApplyUpdates("dspA", "delta", 0, out errorCount, ref ownerData));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            TimeOutAfterOneSecond();
+            ex = Assert.Throws<COMException>(() => usuar.EjecutarSQL(new object[] { "INSERT" }, out dataOut, out error));
+            Assert.Contains("El tiempo de inactividad ha sido superado", ex.Message);
+            Assert.Equal(2, SlowServer.runs);
+            Assert.Equal(1, usuar.Generic(new object[] { "a" }, out dataOut));
         }
 
         [Fact]
