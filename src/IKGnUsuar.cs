@@ -14,7 +14,7 @@ namespace KGnUsuarBD
 /// <summary>
 /// Must be called first. It builds the channel every other member uses.
 /// </summary>
-void Set_Appserver(String valueA,String valueB);
+void Set_Appserver(String server,String port);
 Int32 ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
 Int32 Generic(Object pDataIN, out Object pDataOUT);
 DateTime BuscarFechaServidor();

@@ -34,8 +34,8 @@ namespace KGnUsuarBD
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_server;
+        string g_port;
 
         public KGnUsuar()
         {
@@ -45,7 +45,7 @@ namespace KGnUsuarBD
         {
             // Rebuilds the channel from the address values saved by the last Set_Appserver. The
             // old faulted channel cannot be reused.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
 
             // A return of 1 means the replayed login was refused. The reconnect then surfaces as a
             // COM error and the interrupted call is not retried.
@@ -345,12 +345,12 @@ namespace KGnUsuarBD
 
 
 
-		public void Set_Appserver(String valueA, String valueB) {
-			 g_valueA = valueA;
-            g_valueB = valueB;
+		public void Set_Appserver(String server, String port) {
+			 g_server = server;
+            g_port = port;
             // The previous channel, often faulted, is aborted before it is replaced.
             if (com != null) ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IKGnUsuarWCF>(valueA, valueB).Channel;		}
+            com = new ServiceWrapper<ServiceReference.IKGnUsuarWCF>(server, port).Channel;		}
 
         void OnChannelFaulted(Object sender, EventArgs e)
         {
