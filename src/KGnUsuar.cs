@@ -237,10 +237,10 @@ namespace KGnUsuarBD
 			}
 
 			try {
-				Object[] OutOemp = null;
+				Object[] OutDataOUT = null;
 				
-				Int32 ret = ( com.Generic(ompDataIN, out OutOemp));
-				pDataOUT = OutOemp;
+				Int32 ret = ( com.Generic(ompDataIN, out OutDataOUT));
+				pDataOUT = OutDataOUT;
     			return ret;
 			} 
 			catch (FaultException ex) { throw new COMException(ex.Message);}
@@ -270,9 +270,9 @@ namespace KGnUsuarBD
 		public void BuscarPathProgramaArreglo(Object pArrPrograma, String pStParams, String pStTipUsua, String pStCodUsua, out Object pDataOUT) {
 			try {
 				Object[] ompArrPrograma = (Object[])pArrPrograma;
-				Object[] OutOemp = null;
-				com.BuscarPathProgramaArreglo(ompArrPrograma, pStParams, pStTipUsua, pStCodUsua, out OutOemp);
-				pDataOUT = OutOemp;
+				Object[] OutDataOUT = null;
+				com.BuscarPathProgramaArreglo(ompArrPrograma, pStParams, pStTipUsua, pStCodUsua, out OutDataOUT);
+				pDataOUT = OutDataOUT;
 			}
 			catch (FaultException ex) { throw new COMException(ex.Message);}
 			catch (CommunicationException ex) { throw new COMException(ex.GetType().FullName + "  " + Message); }
