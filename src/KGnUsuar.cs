@@ -250,8 +250,7 @@ namespace KGnUsuarBD
 		}
 		public DateTime BuscarFechaServidor() {
 			try {
-				DateTime value = (com.BuscarFechaServidor());
-				return value;
+				return com.BuscarFechaServidor();
 			} 
 			catch (FaultException ex) { throw new COMException(ex.Message);}
 			catch (CommunicationException ex) { throw new COMException(ex.GetType().FullName + "  " + Message); }
@@ -283,8 +282,7 @@ namespace KGnUsuarBD
 			try {
 				Object[] ompDataIN = (Object[])pDataIN;
 
-				Int32 ret = ( com.GenerarRMT(ompDataIN));
-    			return ret;
+				return com.GenerarRMT(ompDataIN);
 			} 
 			catch (FaultException ex) { throw new COMException(ex.Message);}
 			catch (CommunicationException ex) { throw new COMException(ex.GetType().FullName + "  " + Message); }
