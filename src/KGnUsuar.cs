@@ -205,11 +205,11 @@ namespace KGnUsuarBD
 				// Saved before the cast and before the call, so even a failed login's input is
 				// what a later reconnect replays.
 				g_data_in = p_data_in;
-				Object[] lObj = (Object[])p_data_in;
-				Object[] lObj2 = null;
+				Object[] ompDataIN = (Object[])p_data_in;
+				Object[] OutDataOUT = null;
 
-				Int32 value = (com.ProgramLogin(lObj, out lObj2, out p_txtError));
-				p_data_out = lObj2;
+				Int32 value = (com.ProgramLogin(ompDataIN, out OutDataOUT, out p_txtError));
+				p_data_out = OutDataOUT;
     			return value;
 			} 
 			catch (FaultException ex) { throw new COMException(ex.Message);}
