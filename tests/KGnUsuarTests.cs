@@ -221,9 +221,7 @@ namespace KGnUsuarBD.Tests
         public void TimedOutUpdatesAndStatementsAreNotSentAgain()
         {
             server.Abort();
-            server = new ServiceHost(typeof(SlowServer));
-            server.AddServiceEndpoint(typeof(ServiceReference.IKGnUsuarWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KGnUsuarWCF");
-            server.Open();
+            server = AppServerService.Start(port, "ana", "secreto", typeof(SlowServer));
             usuar.Set_Appserver("localhost", port.ToString());
             LogIn();
             int errorCount;

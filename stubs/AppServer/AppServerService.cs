@@ -17,12 +17,15 @@ namespace AppServer
         object company;
         readonly List<string> providers = new List<string>();
 
-        /// <summary>Hosts the service at net.tcp://localhost:port/KGnUsuarWCF for the given login.</summary>
-        public static ServiceHost Start(int port, string user, string password)
+        /// <summary>
+        /// Hosts the service (AppServerService, or the given type derived from it) at
+        /// net.tcp://localhost:port/KGnUsuarWCF for the given login.
+        /// </summary>
+        public static ServiceHost Start(int port, string user, string password, Type service = null)
         {
             validUser = user;
             validPassword = password;
-            var host = new ServiceHost(typeof(AppServerService));
+            var host = new ServiceHost(service ?? typeof(AppServerService));
             host.AddServiceEndpoint(typeof(IKGnUsuarWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KGnUsuarWCF");
             host.Open();
             return host;
